@@ -153,7 +153,7 @@ namespace Telbeto.Postman.Client
                 if (httpResponse.IsSuccessStatusCode)
                     return Response.Success();
                 else
-                    return Response.Fail("Error in get payment token");
+                    return Response.Fail("Error in send predefined template");
             }
             catch (Exception ex)
             {
@@ -176,7 +176,7 @@ namespace Telbeto.Postman.Client
 
             if (options.AccessToken == null)
             {
-                new Exception("Authentication failed.");
+                throw new Exception("Authentication failed.");
             }
 
             // The event type follows the request's runtime type. A request of any other
