@@ -9,8 +9,7 @@ namespace Telbeto.System.Types
 {
     public static class UriExtensions
     {
-        // A path that starts with "/" stays relative; on Unix RelativeOrAbsolute would read it as a file.
-        public static Uri ToUri(this string uri) => new Uri(uri, uri.StartsWith('/') ? UriKind.Relative : UriKind.RelativeOrAbsolute);
+        public static Uri ToUri(this string uri) => new Uri(uri, UriKind.RelativeOrAbsolute);
 
         public static Uri AddQuery(this Uri uri, object query)
         {
