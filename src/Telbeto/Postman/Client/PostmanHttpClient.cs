@@ -58,7 +58,7 @@ namespace Telbeto.Postman.Client
                 using var http = _httpClientFactory.CreateClient(PostmanConstants.HttpClientName);
                 // JsonOptions leaves out null properties and writes enums as camelCase strings, so
                 // optional fields that are unset never reach the service.
-                var httpResponse = await http.PostAsync("/api/send/sms", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, "application/json"));
+                var httpResponse = await http.PostAsync("/api/send/sms", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, ApplicationJsonMediaType));
                 // The body is read even on failure so that the debug log shows what the service
                 // returned.
                 var content = await httpResponse.Content.ReadAsStringAsync();
@@ -90,7 +90,7 @@ namespace Telbeto.Postman.Client
             try
             {
                 using var http = _httpClientFactory.CreateClient(PostmanConstants.HttpClientName);
-                var httpResponse = await http.PostAsync("/api/send/email", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, "application/json"));
+                var httpResponse = await http.PostAsync("/api/send/email", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, ApplicationJsonMediaType));
                 var content = await httpResponse.Content.ReadAsStringAsync();
 
                 _logger.LogDebug("SendEmailAsync Request End. StatusCode: {code}, {content}", httpResponse.StatusCode, content);
@@ -117,7 +117,7 @@ namespace Telbeto.Postman.Client
             try
             {
                 using var http = _httpClientFactory.CreateClient(PostmanConstants.HttpClientName);
-                var httpResponse = await http.PostAsync("/api/send/pushNotification", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, "application/json"));
+                var httpResponse = await http.PostAsync("/api/send/pushNotification", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, ApplicationJsonMediaType));
                 var content = await httpResponse.Content.ReadAsStringAsync();
 
                 _logger.LogDebug("SendPushNotificationAsync Request End. StatusCode: {code}, {content}", httpResponse.StatusCode, content);
@@ -144,7 +144,7 @@ namespace Telbeto.Postman.Client
             try
             {
                 using var http = _httpClientFactory.CreateClient(PostmanConstants.HttpClientName);
-                var httpResponse = await http.PostAsync("/api/send/predefinedContent", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, "application/json"));
+                var httpResponse = await http.PostAsync("/api/send/predefinedContent", new StringContent(JsonSerializer.Serialize(request, JsonOptions.Value), Encoding.UTF8, ApplicationJsonMediaType));
                 var content = await httpResponse.Content.ReadAsStringAsync();
 
                 _logger.LogDebug("SendPredefinedContentAsync Request End. StatusCode: {code}, {content}", httpResponse.StatusCode, content);

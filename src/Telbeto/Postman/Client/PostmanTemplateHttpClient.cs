@@ -90,7 +90,7 @@ namespace Telbeto.Postman.Client
                 using var http = _httpClientFactory.CreateClient(PostmanConstants.HttpClientName);
                 var httpResponse = await http.PutAsync(
                     "/api/content",
-                    new StringContent(JsonSerializer.Serialize(content, JsonOptions.Value), Encoding.UTF8, "application/json"));
+                    new StringContent(JsonSerializer.Serialize(content, JsonOptions.Value), Encoding.UTF8, ApplicationJsonMediaType));
                 var responseContent = await httpResponse.Content.ReadAsStringAsync();
 
                 _logger.LogDebug("SaveContent request end. StatusCode: {code}, {content}", httpResponse.StatusCode, responseContent);
