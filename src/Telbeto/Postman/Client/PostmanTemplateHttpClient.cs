@@ -60,11 +60,10 @@ namespace Telbeto.Postman.Client
                 // null leaves Content null, and malformed JSON throws into the catch below.
                 if (httpResponse.IsSuccessStatusCode)
                 {
-                    var responseData = new ContentResponse
+                    return new ContentResponse
                     {
                         Content = JsonSerializer.Deserialize<ContentTemplateModel>(responseContent, JsonOptions.Value)
                     };
-                    return responseData;
                 }
 
                 _logger.LogError("Error in get contents. {statusCode} {responseContent}", httpResponse.StatusCode, responseContent);
